@@ -3,8 +3,8 @@ namespace Elderel.ProductCategoryBase
 	using System.Collections.Specialized;
 	using System.Data;
 	using Elderel.Library2.Data;
-	using Elderel.Library2.Util;
 	using Elderel.Organization.Inf;
+	using Elderel.Library2.Web;
 	using Elderel.Library2.Exceptions;
 	using System.Resources;
 	using System.Web;

@@ -1,5 +1,4 @@
 using System.Data;
-using Elderel.Library2.Resources;
 using Elderel.Library2.Data;
 
 namespace Elderel.ProductCategoryBase.Data

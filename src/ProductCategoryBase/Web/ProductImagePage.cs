@@ -1,9 +1,7 @@
 using System.Web;
 using Elderel.Library2;
 using Elderel.Library2.Web;
-using Elderel.Library2.Web.Controls;
 using Elderel.Library2.Data;
-using Elderel.Library2.Services;
 
 namespace Elderel.ProductCategoryBase.Web
 {
