@@ -163,6 +163,11 @@ namespace Elderel.Library2.Data
 			{
 				DataTable shown = posted.Copy();
 				DataTable held = Tables[posted.TableName];
+				if (held == null && posted.TableName == TableName)
+				{
+					TableInfo.FillData(this, DbConnection, "WHERE 1 = 0");
+					held = Tables[TableName];
+				}
 				if (held != null)
 					foreach (DataColumn column in held.Columns)
 						if (!shown.Columns.Contains(column.ColumnName)) shown.Columns.Add(column.ColumnName, typeof(string));

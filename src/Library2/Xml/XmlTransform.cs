@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
 
@@ -20,10 +21,15 @@ namespace Elderel.Library2.Xml
 					transform.Load(xslPath);
 					loaded[xslPath] = transform;
 				}
-			StringWriter writer = new StringWriter();
+			StringWriter writer = new Utf8Writer();
 			using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
 				transform.Transform(reader, null, writer);
 			return writer.ToString();
+		}
+
+		private class Utf8Writer : StringWriter
+		{
+			public override Encoding Encoding { get { return Encoding.UTF8; } }
 		}
 	}
 }
