@@ -255,7 +255,10 @@ namespace Elderel.Library2.Data
 			return Errors.Count == 0;
 		}
 
-		/// <summary>Loads AddCodeTable's code tables, and the extra ones given, unless a table of that name is there.</summary>
+		/// <summary>
+		/// Loads AddCodeTable's code tables, and the extra ones given, unless a table of that name is there;
+		/// a SELECT entry is loaded as CODE&lt;n&gt; and read each time, a code table is cached with SupportCache.
+		/// </summary>
 		internal void LoadCodeTables(StringCollection extra)
 		{
 			StringCollection codeTables = new StringCollection();
@@ -268,13 +271,14 @@ namespace Elderel.Library2.Data
 				string name = isSelect ? "CODE" + i : entry;
 				if (Tables.Contains(name)) continue;
 				DataTable table = null;
+				bool cached = SupportCache && !isSelect;
 				lock (codeCache)
-					if (SupportCache) codeCache.TryGetValue(entry, out table);
+					if (cached) codeCache.TryGetValue(entry, out table);
 				if (table == null)
 				{
 					table = DataSetUtil.Load(DbConnection, name, isSelect ? entry : "SELECT CODE_VALUE, CODE_NAME FROM " + entry);
 					lock (codeCache)
-						if (SupportCache) codeCache[entry] = table;
+						if (cached) codeCache[entry] = table;
 				}
 				DataTable copy = table.Copy();
 				copy.TableName = name;

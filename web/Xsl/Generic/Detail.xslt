@@ -5,7 +5,7 @@
 
   <xsl:template name="content">
     <table border="1" class="detail">
-      <xsl:for-each select="$rows[1]/*[not(contains(name(), '_CONTENT'))]">
+      <xsl:for-each select="$rows[1]/*[not(contains(name(), '_FILE_CONTENT'))]">
         <tr><th><xsl:value-of select="name()"/></th><td class="{name()}"><xsl:call-template name="value"/></td></tr>
       </xsl:for-each>
     </table>
