@@ -11,8 +11,13 @@ FCGI_PORT=${FCGI_PORT:-9000}
 RUN=${RUN:-$ROOT/.run}
 
 if [ "$1" = stop ]; then
-  [ -f "$RUN/pids" ] && kill $(cat "$RUN/pids") 2>/dev/null || true
-  rm -f "$RUN/pids"
+  if [ -f "$RUN/pids" ]; then
+    pids=$(cat "$RUN/pids")
+    kill $pids 2>/dev/null || true
+    for i in $(seq 1 50); do kill -0 $pids 2>/dev/null || break; sleep 0.2; done
+    kill -9 $pids 2>/dev/null || true
+    rm -f "$RUN/pids"
+  fi
   exit 0
 fi
 

@@ -36,6 +36,10 @@
   </xsl:template>
 
   <xsl:template name="row-actions">
+    <xsl:call-template name="row-links"/>
+  </xsl:template>
+
+  <xsl:template name="row-links">
     <xsl:variable name="id" select="*[name()=$key]"/>
     <a href="WebDetailPage.aspx?Source={$source}&amp;ID={$id}">详细</a>
     <xsl:if test="$page/@Modify=1"> <a href="WebUpdatePage.aspx?Source={$source}&amp;ID={$id}">修改</a></xsl:if>

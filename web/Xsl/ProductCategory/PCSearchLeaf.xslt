@@ -1,4 +1,5 @@
 <?xml version="1.0" encoding="utf-8"?>
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
-  <xsl:import href="../Generic/List.xslt"/>
+  <xsl:import href="PCSearchAll.xslt"/>
+  <xsl:variable name="choosable" select="&quot;v.PC_IS_LEAF == '1'&quot;"/>
 </xsl:stylesheet>
