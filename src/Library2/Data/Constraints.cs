@@ -73,7 +73,8 @@ namespace Elderel.Library2.Data
 
 		public override BaseErrorObject NewErrorObject(int position)
 		{
-			return new BaseErrorObject(TableName, FieldName, string.Format(CultureInfo.InvariantCulture, "{0}必须是{1}到{2}之间的数字！", DisplayName, min, max), position);
+			string message = max == double.MaxValue ? "{0}必须是不小于{1}的数字！" : "{0}必须是{1}到{2}之间的数字！";
+			return new BaseErrorObject(TableName, FieldName, string.Format(CultureInfo.InvariantCulture, message, DisplayName, min, max), position);
 		}
 	}
 

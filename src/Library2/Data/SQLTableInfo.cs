@@ -38,9 +38,19 @@ namespace Elderel.Library2.Data
 			FillData(ds, connection, where, new object[0]);
 		}
 
+		/// <summary>Adds the rows to the table of that name in ds, as a data adapter's Fill does.</summary>
 		internal void FillData(DataSet ds, DbConnection connection, string where, params object[] values)
 		{
-			Put(ds, DataSetUtil.Load(connection, TableName, "SELECT " + Fields + " FROM " + TableName + " " + where, values));
+			DataTable loaded = DataSetUtil.Load(connection, TableName, "SELECT " + Fields + " FROM " + TableName + " " + where, values);
+			DataTable table = ds.Tables[TableName];
+			if (table == null)
+			{
+				ds.Tables.Add(loaded);
+				return;
+			}
+			foreach (DataColumn column in loaded.Columns)
+				if (!table.Columns.Contains(column.ColumnName)) table.Columns.Add(column.ColumnName, column.DataType);
+			table.Merge(loaded, true, MissingSchemaAction.Ignore);
 		}
 
 		internal static void Put(DataSet ds, DataTable table)
@@ -55,8 +65,7 @@ namespace Elderel.Library2.Data
 			string[] keys = Keys;
 			object[] values = keys.Length > 1 ? key.ToString().Split(',') : new object[] { System.Convert.ToString(key) };
 			FillData(ds, connection, "WHERE " + string.Join(" AND ", keys.Select((k, i) => k + " = @p" + i)), values);
-			DataTable table = ds.Tables[TableName];
-			return table.Rows.Count > 0 ? table.Rows[0] : null;
+			return ds.Tables[TableName].Rows.Cast<DataRow>().LastOrDefault(r => r.RowState != DataRowState.Deleted && keys.Select((k, i) => r[k].ToString() == values[i].ToString()).All(b => b));
 		}
 
 		/// <summary>Adds one blank, unchanged row to the table in ds.</summary>

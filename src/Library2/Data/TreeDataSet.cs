@@ -65,7 +65,7 @@ namespace Elderel.Library2.Data
 		/// <summary>Puts the node under destId and rewrites the layers of its subtree and both parents' leaf flags; CommitData writes them.</summary>
 		public void MoveTree(string id, string destId)
 		{
-			DataRow node = TableInfo.SetKeyValueAndFill(DbConnection, id, this);
+			DataRow node = TableInfo.SetKeyValueAndFill(DbConnection, id, new System.Data.DataSet());
 			if (node == null) return;
 			string oldParent = node[parentField].ToString(), oldLayer = node[layerField].ToString();
 			string newLayer = NextLayer(destId);

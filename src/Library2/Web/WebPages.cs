@@ -36,7 +36,8 @@ namespace Elderel.Library2.Web
 
 		private bool Allowed(PageStyle style)
 		{
-			return !Disabled(style) && (!Source.SupportFunction || Source.FunctionRight.HasRight((string)Source.SubFunctionKeyOf(style), Source.FunctionKey.ToString()));
+			return !Disabled(style) && (style == PageStyle.Delete || !StringUtil.IsEmpty(Source.GetXslFile(style, true)))
+				&& (!Source.SupportFunction || Source.FunctionRight.HasRight((string)Source.SubFunctionKeyOf(style), Source.FunctionKey.ToString()));
 		}
 
 		protected override void InitializeData()

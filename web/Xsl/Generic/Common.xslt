@@ -109,7 +109,7 @@
       <xsl:for-each select="$all">
         <tr>
           <xsl:for-each select="*">
-            <xsl:variable name="cd"><xsl:call-template name="codeof"/></xsl:variable>
+            <xsl:variable name="cd"><xsl:call-template name="codeof"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="col" select="name()"/></xsl:call-template></xsl:variable>
             <td>
               <xsl:choose>
                 <xsl:when test="$edit and $cd='' and substring(name(), string-length(name()) - 2) = '_ID'">
