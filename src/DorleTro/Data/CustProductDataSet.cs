@@ -14,22 +14,22 @@ namespace Elderel.DorleTro.Data
 	public class CustProductDataSet:XmlDataSet
 	{
 		public const string CLASS_ALIAS_NAME = @"CustProduct";
-		private const string CHAR_ORDER_FIELD_NAME = @"CUT_NAME";
+		private const string CHAR_ORDER_FIELD_NAME = @"CP_PROD_CODE";
         /// <summary>
         /// Indexed by (int)PageStyle; empty entries are styles with no page here, so the enum order
         /// must match this array.
         /// </summary>
         private string[] IeXslFiles = new string[] { "", "CustProduct/CustProductInsert.xslt", "CustProduct/CustProductUpdate.xslt", "", "CustProduct/CustProductDetail.xslt", "CustProduct/CustProductList.xslt" };
         /// <summary>
-        /// Index 0 duplicates the default CUT_NAME so out-of-range sort indexes fall back to it.
+        /// Index 0 duplicates the default CP_PROD_CODE so out-of-range sort indexes fall back to it.
         /// </summary>
         private string[] fFieldNames = new string[] {
-			"CUT_NAME", 
-			"CUT_NAME", 
-			"CUT_HOME_PHONE",
-			"CUT_OFFICE_PHONE", 
-			"CUT_PHONE", 
-			"CUT_CREATE_DATE"  };
+			"CP_PROD_CODE", 
+			"CP_PROD_CODE", 
+			"CP_PROD_BUY_DATE",
+			"CP_PROD_MACHINE_CODE", 
+			"CP_PROD_BUY_IVOICE", 
+			"CP_CREATE_DATE"  };
 	
 		public CustProductDataSet()
 			: base()

@@ -1,0 +1,37 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- A shop distance's areas: the province list is CD_PROVINCE (the roots of SYS_PCR); each chosen
+     level loads the next one's list from SelectChildPCR. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:template name="codeof">
+    <xsl:param name="tab"/>
+    <xsl:param name="col"/>
+    <xsl:choose>
+      <xsl:when test="$col='PS_PRV'">CD_PROVINCE</xsl:when>
+      <xsl:otherwise><xsl:call-template name="codeof-default"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="col" select="$col"/></xsl:call-template></xsl:otherwise>
+    </xsl:choose>
+  </xsl:template>
+
+  <xsl:template name="content">
+    <form method="post" action="{$action}">
+      <xsl:call-template name="fields"/>
+      <p><input type="submit" value="保存"/> <a href="WebListPage.aspx?Source={$source}">返回</a></p>
+    </form>
+    <script><![CDATA[
+var levels = ['PS_PRV', 'PS_CITY', 'PS_COUNT', 'PS_VILLAGE'];
+function area(level) { return document.getElementsByName('SYS_PCR_SHOP.' + levels[level])[0]; }
+for (var i = 0; i < 3; i++) (function (level) {
+  area(level).onchange = function () {
+    for (var next = level + 1; next < 4; next++) area(next).innerHTML = '<option value=""></option>';
+    if (this.value) loadXml('WebXmlPage.aspx?Source=SelectChildPCR&ID=' + this.value, function (rows) {
+      for (var r = 0; r < rows.length; r++) {
+        var option = document.createElement('option');
+        option.value = rows[r].getElementsByTagName('PCR_ID')[0].textContent;
+        option.textContent = rows[r].getElementsByTagName('PCR_NAME')[0].textContent;
+        area(level + 1).appendChild(option);
+      }
+    });
+  };
+})(i);
+]]></script>
+  </xsl:template>
+</xsl:stylesheet>
