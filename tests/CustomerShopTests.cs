@@ -69,7 +69,7 @@ namespace Elderel.Tests
 			string province = Region(site, ""), city = Region(site, province), county = Region(site, city);
 			string form = site.Get("Library/WebInsertPage.aspx?Source=PcrShopDataSet").Body;
 			Assert.Contains("<option value=\"" + province + "\">", form);
-			Assert.DoesNotContain("<option value=\"" + city + "\">", form);
+			Assert.DoesNotContain(Name(city), form);
 			Assert.Contains("维修站不能为空", site.Post("Library/WebInsertPage.aspx?Source=PcrShopDataSet", T + "PS_SHOP_ID", "").Body);
 			Assert.Equal(302, site.Post("Library/WebInsertPage.aspx?Source=PcrShopDataSet", T + "PS_ID", "", T + "PS_PRV", province, T + "PS_CITY", city,
 				T + "PS_COUNT", county, T + "PS_VILLAGE", "", T + "PS_SHOP_ID", "3", T + "PS_DISTANCE", "12.5").Status);
