@@ -7,6 +7,7 @@
     <xsl:param name="col"/>
     <xsl:choose>
       <xsl:when test="$col='PS_PRV'">CD_PROVINCE</xsl:when>
+      <xsl:when test="$col='PS_CITY' or $col='PS_COUNT' or $col='PS_VILLAGE'"><xsl:value-of select="concat('CD_', substring-after($col, 'PS_'))"/></xsl:when>
       <xsl:otherwise><xsl:call-template name="codeof-default"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="col" select="$col"/></xsl:call-template></xsl:otherwise>
     </xsl:choose>
   </xsl:template>

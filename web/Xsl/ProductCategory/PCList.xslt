@@ -4,13 +4,6 @@
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:import href="../Generic/List.xslt"/>
   <xsl:template name="content">
-    <p><a href="#" onclick="return edit('Insert', '', '-1')">新增根类别</a></p>
-    <ul id="tree">
-      <xsl:for-each select="$rows">
-        <li><script>document.write(node({PC_ID: '<xsl:value-of select="PC_ID"/>', PC_NAME: '<xsl:value-of select="translate(PC_NAME, &quot;'&quot;, '')"/>', PC_IS_LEAF: '<xsl:value-of select="PC_IS_LEAF"/>'}));</script></li>
-      </xsl:for-each>
-    </ul>
-    <div id="editor"></div>
     <script><![CDATA[
 function node(v) {
   var id = v.PC_ID, html = (v.PC_IS_LEAF == '1' ? '' : '<a href="#" onclick="expand(this, \'SelectChildProduct\', \'' + id + '\', node); return false">+</a> ') + v.PC_NAME +
@@ -35,5 +28,12 @@ function move(id) {
   return post('ProductCategoryMovePage', '<SYS_PRODUCT_CATEGORY><PC_ID>' + id + '</PC_ID></SYS_PRODUCT_CATEGORY><OtherInfo><XslFile>ProductCategory/PCMove.xslt</XslFile></OtherInfo>');
 }
 ]]></script>
+    <p><a href="#" onclick="return edit('Insert', '', '-1')">新增根类别</a></p>
+    <ul id="tree">
+      <xsl:for-each select="$rows">
+        <li><script>document.write(node({PC_ID: '<xsl:value-of select="PC_ID"/>', PC_NAME: '<xsl:value-of select="translate(PC_NAME, &quot;'&quot;, '')"/>', PC_IS_LEAF: '<xsl:value-of select="PC_IS_LEAF"/>'}));</script></li>
+      </xsl:for-each>
+    </ul>
+    <div id="editor"></div>
   </xsl:template>
 </xsl:stylesheet>

@@ -5,11 +5,6 @@
   <xsl:import href="../Generic/List.xslt"/>
   <xsl:variable name="choosable" select="'v.PC_IS_LEAF != null'"/>
   <xsl:template name="content">
-    <ul>
-      <xsl:for-each select="$rows">
-        <li><script>document.write(node({PC_ID: '<xsl:value-of select="PC_ID"/>', PC_NAME: '<xsl:value-of select="translate(PC_NAME, &quot;'&quot;, '')"/>', PC_IS_LEAF: '<xsl:value-of select="PC_IS_LEAF"/>'}));</script></li>
-      </xsl:for-each>
-    </ul>
     <script>
 function node(v) {
   var html = (v.PC_IS_LEAF == '1' ? '' : '&lt;a href="#" onclick="expand(this, \'SelectChildProduct\', \'' + v.PC_ID + '\', node); return false"&gt;+&lt;/a&gt; ') + v.PC_NAME;
@@ -23,5 +18,10 @@ function choose(id, name) {
   return false;
 }
     </script>
+    <ul>
+      <xsl:for-each select="$rows">
+        <li><script>document.write(node({PC_ID: '<xsl:value-of select="PC_ID"/>', PC_NAME: '<xsl:value-of select="translate(PC_NAME, &quot;'&quot;, '')"/>', PC_IS_LEAF: '<xsl:value-of select="PC_IS_LEAF"/>'}));</script></li>
+      </xsl:for-each>
+    </ul>
   </xsl:template>
 </xsl:stylesheet>
