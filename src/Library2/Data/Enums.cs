@@ -19,15 +19,21 @@ namespace Elderel.Library2.Data
 
 	public enum ProviderFlag { None, SysObtain }
 
-	/// <summary>Names a data set class; pages find it by Source=alias.</summary>
+	/// <summary>The alias that a page's Source names a class by, with who wrote it and when.</summary>
 	[AttributeUsage(AttributeTargets.Class)]
-	public class DataSetAttribute : Attribute
+	public abstract class AliasAttribute : Attribute
 	{
-		public DataSetAttribute(string aliasName) { AliasName = aliasName; }
+		protected AliasAttribute(string aliasName) { AliasName = aliasName; }
 		public string AliasName { get; private set; }
 		public string Description { get; set; }
 		public string Author { get; set; }
 		public string CreateDate { get; set; }
+	}
+
+	/// <summary>Names a data set class; pages find it by Source=alias.</summary>
+	public class DataSetAttribute : AliasAttribute
+	{
+		public DataSetAttribute(string aliasName) : base(aliasName) { }
 	}
 
 	public class UpdatingEventArgs : EventArgs

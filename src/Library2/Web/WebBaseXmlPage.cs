@@ -14,14 +14,9 @@ using Elderel.Library2.Utility;
 namespace Elderel.Library2.Web
 {
 	/// <summary>Names a page class; WebPage.aspx?Source=alias runs it.</summary>
-	[AttributeUsage(AttributeTargets.Class)]
-	public class WebPageAttribute : Attribute
+	public class WebPageAttribute : AliasAttribute
 	{
-		public WebPageAttribute(string aliasName) { AliasName = aliasName; }
-		public string AliasName { get; private set; }
-		public string Description { get; set; }
-		public string Author { get; set; }
-		public string CreateDate { get; set; }
+		public WebPageAttribute(string aliasName) : base(aliasName) { }
 	}
 
 	public static class SessionGbl
@@ -149,9 +144,9 @@ namespace Elderel.Library2.Web
 	{
 		private static readonly Type[] types = typeof(Registry).Assembly.GetTypes();
 
-		private static Type Find<T>(string alias, Func<T, string> name) where T : Attribute
+		private static Type Find<T>(string alias) where T : AliasAttribute
 		{
-			Type type = types.FirstOrDefault(t => t.GetCustomAttributes(typeof(T), false).Cast<T>().Any(a => name(a) == alias));
+			Type type = types.FirstOrDefault(t => t.GetCustomAttributes(typeof(T), false).Cast<T>().Any(a => a.AliasName == alias));
 			if (type == null || StringUtil.IsEmpty(alias))
 				throw new ErrorPageException("页面不存在", "没有名为“" + alias + "”的数据源。");
 			return type;
@@ -159,12 +154,12 @@ namespace Elderel.Library2.Web
 
 		public static XmlDataSet CreateDataSet(string alias)
 		{
-			return (XmlDataSet)Activator.CreateInstance(Find<DataSetAttribute>(alias, a => a.AliasName));
+			return (XmlDataSet)Activator.CreateInstance(Find<DataSetAttribute>(alias));
 		}
 
 		public static WebBaseXmlPage CreatePage(string alias, Page page)
 		{
-			return (WebBaseXmlPage)Activator.CreateInstance(Find<WebPageAttribute>(alias, a => a.AliasName), page);
+			return (WebBaseXmlPage)Activator.CreateInstance(Find<WebPageAttribute>(alias), page);
 		}
 	}
 }
