@@ -27,7 +27,7 @@ namespace Elderel.Stubs
 					context.Response.Write("<html><body><h1>登录失败</h1><p>没有这个用户。</p></body></html>");
 					return;
 				}
-				context.Session[UserInfo.SESSION_KEY] = new UserInfo(reader[0].ToString(), reader[1].ToString());
+				context.Session[UserInfo.SESSION_KEY] = new UserInfo(reader[0].ToString());
 				context.Response.Write("<html><body><p>" + HttpUtility.HtmlEncode(reader[1].ToString()) + " 已登录。</p></body></html>");
 			}
 		}

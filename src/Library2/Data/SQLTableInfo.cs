@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -113,25 +114,20 @@ namespace Elderel.Library2.Data
 			string[] keys = Keys;
 			DataRowVersion version = row.HasVersion(DataRowVersion.Original) ? DataRowVersion.Original : DataRowVersion.Current;
 			List<object> values = new List<object>();
-			string where = string.Join(" AND ", keys.Select(k => { values.Add(row[k, version]); return k + " = @p" + (values.Count - 1); }));
+			Func<object, string> param = value => { values.Add(value); return "@p" + (values.Count - 1); };
+			Func<string> where = () => string.Join(" AND ", keys.Select(k => k + " = " + param(row[k, version])));
 			List<string> columns = row.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => !IsSysObtained(c)).ToList();
 			string sql;
 			if (kind == UpdateKind.Delete)
-				sql = "DELETE FROM " + TableName + " WHERE " + where;
+				sql = "DELETE FROM " + TableName + " WHERE " + where();
 			else if (kind == UpdateKind.Update)
 			{
-				List<object> keyValues = values;
-				values = new List<object>();
-				string set = string.Join(", ", columns.Where(c => !keys.Contains(c)).Select(c => { values.Add(row[c]); return c + " = @p" + (values.Count - 1); }));
+				string set = string.Join(", ", columns.Where(c => !keys.Contains(c)).Select(c => c + " = " + param(row[c])));
 				if (set.Length == 0) return;
-				where = string.Join(" AND ", keys.Select(k => { values.Add(row[k, version]); return k + " = @p" + (values.Count - 1); }));
-				sql = "UPDATE " + TableName + " SET " + set + " WHERE " + where;
+				sql = "UPDATE " + TableName + " SET " + set + " WHERE " + where();
 			}
 			else
-			{
-				values = columns.Select(c => row[c]).ToList();
-				sql = "INSERT INTO " + TableName + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", columns.Select((c, i) => "@p" + i)) + ")";
-			}
+				sql = "INSERT INTO " + TableName + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", columns.Select(c => param(row[c]))) + ")";
 			DataSetUtil.ExecuteNonQuery(connection, sql, values.ToArray());
 		}
 	}

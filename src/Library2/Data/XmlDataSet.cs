@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using System.Resources;
 using System.Web;
 using System.Web.SessionState;

@@ -11,10 +11,9 @@ namespace Elderel.Library2.Security
 	{
 		public const string SESSION_KEY = "Info";
 
-		public UserInfo(string userID, string userName) { UserID = userID; UserName = userName; }
+		public UserInfo(string userID) { UserID = userID; }
 
 		public string UserID { get; private set; }
-		public string UserName { get; private set; }
 	}
 
 	/// <summary>The rights of the signed-in user, held in SYS_USER_RIGHT (user, function key, sub key).</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -39,7 +38,7 @@ namespace Elderel.Library2.Utility
 				for (int i = 0; i < reader.FieldCount; i++)
 				{
 					Type type = reader.GetFieldType(i);
-					if (type == null || type == typeof(object) || type == typeof(float)) type = type == typeof(float) ? typeof(double) : typeof(string);
+					if (type == null || type == typeof(object)) type = typeof(string);
 					if (!table.Columns.Contains(reader.GetName(i))) table.Columns.Add(reader.GetName(i), type);
 				}
 				while (reader.Read())

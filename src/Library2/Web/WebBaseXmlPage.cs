@@ -1,14 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Web;
 using System.Web.UI;
 using Elderel.Library2.Data;
 using Elderel.Library2.Exceptions;
-using Elderel.Library2.Security;
 using Elderel.Library2.Utility;
 
 namespace Elderel.Library2.Web
@@ -38,11 +35,9 @@ namespace Elderel.Library2.Web
 
 		public WebBaseXmlPage(Page webPage)
 		{
-			WebPage = webPage;
 			PostDataSet = ReadPostDataSet(Request);
 		}
 
-		public Page WebPage { get; private set; }
 		public HttpRequest Request { get { return HttpContext.Current.Request; } }
 		public HttpResponse Response { get { return HttpContext.Current.Response; } }
 		public System.Data.DataSet PostDataSet { get; private set; }
