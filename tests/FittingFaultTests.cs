@@ -35,11 +35,16 @@ namespace Elderel.Tests
 			Assert.Contains("用户价不能为空", Add(site, Site.Unique("FT"), product, "", "", "").Body);
 			Assert.Contains("用户价必须是不小于0.0001的数字", Add(site, Site.Unique("FT"), product, "", "", "0").Body);
 
-			Assert.Equal(302, site.Post("Library/WebUpdatePage.aspx?Source=Fittings&ID=" + id, T + "FT_ID", id, T + "FT_PC_ID", other, T + "FT_PC_CODE", "", T + "FT_SHORT_NAME", "YSJ",
-				T + "FT_PRICE1", "10", T + "FT_PRICE2", "20", T + "FT_PRICE3", "", C + "FC_FT_ID", id, C + "FC_PC_ID", product).Status);
+			string page = "Library/WebUpdatePage.aspx?Source=Fittings&ID=" + id;
+			System.Func<string, Reply> update = common => site.Post(page, T + "FT_ID", id, T + "FT_PC_ID", other, T + "FT_PC_CODE", "", T + "FT_SHORT_NAME", "YSJ",
+				T + "FT_PRICE1", "10", T + "FT_PRICE2", "20", T + "FT_PRICE3", "", C + "FC_FT_ID", id, C + "FC_PC_ID", common);
+			Assert.Equal(302, update("").Status);
+			Assert.Equal(302, update(product).Status);
 			Assert.Equal(other, Site.Text("SELECT FT_PC_CODE FROM SYS_FITTINGS WHERE FT_ID = @p0", id));
+			Assert.Equal(1L, Site.Scalar("SELECT COUNT(*) FROM SYS_FITTINGS_COMMON WHERE FC_FT_ID = @p0", id));
 			Assert.Equal(product, Site.Text("SELECT group_concat(FC_PC_ID) FROM SYS_FITTINGS_COMMON WHERE FC_FT_ID = @p0", id));
 			Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM SYS_FITTINGS_REPLACE WHERE FR_FT_ID = @p0", id));
+			Assert.Contains("id=\"row_SYS_FITTINGS_REPLACE\"", site.Get(page).Body);
 			Assert.Contains(id, site.Get("Library/WebListPage.aspx?Source=Fittings&Order=3").Body);
 			Assert.Equal(403, new Site(2).Get("Library/WebListPage.aspx?Source=Fittings").Status);
 			site.Get("Library/WebDeletePage.aspx?Source=Fittings&ID=" + old);

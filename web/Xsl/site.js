@@ -1,9 +1,11 @@
-// The views' scripts: adding a grid row, and loading a tree node's children over XmlHttp.
-function addRow(id) {
-  var grid = document.getElementById(id), last = grid.rows[grid.rows.length - 1], row = last.cloneNode(true);
-  var fields = row.querySelectorAll('input[type=text], select');
-  for (var i = 0; i < fields.length; i++) fields[i].value = '';
-  last.parentNode.appendChild(row);
+// The views' scripts: adding and taking out grid rows, and loading a tree node's children over XmlHttp.
+function addRow(table) {
+  var grid = document.getElementById('grid_' + table), blank = document.getElementById('row_' + table).content.querySelector('tr');
+  grid.querySelector('tbody').appendChild(document.importNode(blank, true));
+}
+function removeRow(button) {
+  var row = button.parentNode.parentNode;
+  row.parentNode.removeChild(row);
 }
 function loadXml(url, done) {
   var request = new XMLHttpRequest();

@@ -115,7 +115,7 @@ namespace Elderel.Library2.Data
 			DataRowVersion version = row.HasVersion(DataRowVersion.Original) ? DataRowVersion.Original : DataRowVersion.Current;
 			List<object> values = new List<object>();
 			Func<object, string> param = value => { values.Add(value); return "@p" + (values.Count - 1); };
-			Func<string> where = () => string.Join(" AND ", keys.Select(k => k + " = " + param(row[k, version])));
+			Func<string> where = () => string.Join(" AND ", keys.Select(k => row[k, version] == DBNull.Value ? k + " IS NULL" : k + " = " + param(row[k, version])));
 			List<string> columns = row.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => !IsSysObtained(c)).ToList();
 			string sql;
 			if (kind == UpdateKind.Delete)

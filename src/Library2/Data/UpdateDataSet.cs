@@ -120,12 +120,17 @@ namespace Elderel.Library2.Data
 			if (mode == UpdateMode.Merge || mode == UpdateMode.SelectAndDelete)
 				foreach (DataRow row in stored.Where(r => !matched.Contains(r))) Remove(info, row);
 			foreach (DataRow row in own)
+			{
+				if (row.RowState == DataRowState.Deleted)
+					(info.ResolveDataSet ?? this).RaiseUpdating(new UpdatingEventArgs(UpdateKind.Delete, row, info.TableName));
 				info.Write(DbConnection, row, row.RowState == DataRowState.Added ? UpdateKind.Insert : row.RowState == DataRowState.Deleted ? UpdateKind.Delete : UpdateKind.Update);
+			}
 		}
 
+		/// <summary>Deletes a stored row; a blank row, all of whose keys are empty, was never stored.</summary>
 		private void Remove(SQLTableInfo info, DataRow row)
 		{
-			if (info.Keys.Any(k => row[k] == DBNull.Value)) return;
+			if (info.Keys.All(k => row[k] == DBNull.Value)) return;
 			row.Delete();
 			info.Write(DbConnection, row, UpdateKind.Delete);
 		}

@@ -108,10 +108,10 @@ namespace Elderel.Library2.Web
 		{
 			Source.LoadCodeTables(new StringCollection());
 			StringBuilder xml = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><Elderel>");
-			xml.AppendFormat("<PAGE Source=\"{0}\" Style=\"{1}\" Table=\"{2}\" Key=\"{3}\" ID=\"{4}\" PageNo=\"{5}\" PageCount=\"{6}\" Order=\"{7}\" Insert=\"{8}\" Modify=\"{9}\" Delete=\"{10}\"/>",
+			xml.AppendFormat("<PAGE Source=\"{0}\" Style=\"{1}\" Table=\"{2}\" Key=\"{3}\" ID=\"{4}\" PageNo=\"{5}\" PageCount=\"{6}\" Order=\"{7}\" Insert=\"{8}\" Modify=\"{9}\" Delete=\"{10}\" List=\"{11}\"/>",
 				Esc(Request.QueryString["Source"]), Style, Esc(Source.TableName), Esc(Source.KeyFields), Esc(ID), Esc(Request.QueryString["Page"] ?? "1"),
 				Source.PageCount, Esc(Request.QueryString["Order"]), Allowed(PageStyle.Insert) ? 1 : 0, Allowed(PageStyle.Update) ? 1 : 0,
-				Allowed(PageStyle.Delete) ? 1 : 0);
+				Allowed(PageStyle.Delete) ? 1 : 0, Allowed(PageStyle.List) ? 1 : 0);
 			foreach (BaseErrorObject error in Source.Errors)
 				xml.AppendFormat("<ERROR Table=\"{0}\" Field=\"{1}\" Row=\"{2}\">{3}</ERROR>", Esc(error.TableName), Esc(error.FieldName), error.Position, Esc(error.Message));
 			foreach (MidSearchField field in Source.MidSearchFields)
@@ -119,6 +119,8 @@ namespace Elderel.Library2.Web
 			foreach (MidSearch search in Source.MidSearches)
 				xml.AppendFormat("<SEARCH Field=\"{0}\" From=\"{1}\" To=\"{2}\"/>", Esc(search.FieldName),
 					Esc(Request.QueryString[search.FieldName + "_From"]), Esc(Request.QueryString[search.FieldName + "_To"]));
+			foreach (DataTable table in Source.Tables)
+				xml.AppendFormat("<SCHEMA Table=\"{0}\">{1}</SCHEMA>", Esc(table.TableName), string.Concat(table.Columns.Cast<DataColumn>().Select(c => "<" + c.ColumnName + "/>")));
 			xml.Append(DataSetUtil.DataTablesToXml(Source.Tables)).Append("</Elderel>");
 			Response.ContentType = "text/html";
 			Response.Write(XmlTransform.Transform(xml.ToString(), SessionGbl.XslPath + Source.GetXslFile(Style, true)));

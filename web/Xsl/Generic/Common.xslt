@@ -29,6 +29,14 @@
 
   <xsl:template name="content"/>
 
+  <!-- Back to the source's list, or, where it offers none, to the page before. -->
+  <xsl:template name="back">
+    <xsl:choose>
+      <xsl:when test="$page/@List=1"><a href="WebListPage.aspx?Source={$source}">返回</a></xsl:when>
+      <xsl:otherwise><a href="javascript:history.back()">返回</a></xsl:otherwise>
+    </xsl:choose>
+  </xsl:template>
+
   <!-- The name of the table that holds the codes of a column, or nothing. -->
   <xsl:template name="codeof">
     <xsl:param name="tab"/>
@@ -95,34 +103,49 @@
     </xsl:choose>
   </xsl:template>
 
-  <!-- The tables besides the main one that are neither code tables nor the page's own parts. -->
-  <xsl:variable name="others" select="/Elderel/*[name()!=$table and not(CODE_VALUE) and not(self::PAGE or self::ERROR or self::MIDFIELD or self::SEARCH or self::FILE_ID) and name()!=name(preceding-sibling::*[1])]"/>
+  <!-- The tables besides the main one that are neither code tables nor the page's own parts, by their SCHEMA. -->
+  <xsl:variable name="others" select="/Elderel/SCHEMA[@Table!=$table and not(CODE_VALUE) and @Table!='FILE_ID']"/>
 
-  <!-- The rows of a table as a grid; editable, they post TABLE.COLUMN fields and can be added to. -->
+  <!-- The rows of a table as a grid, its columns from its SCHEMA; editable, they post TABLE.COLUMN
+       fields, can be taken out, and can be added to from a blank row kept in a template. -->
   <xsl:template name="grid">
     <xsl:param name="tab"/>
     <xsl:param name="edit" select="false()"/>
-    <xsl:variable name="all" select="/Elderel/*[name()=$tab]"/>
+    <xsl:variable name="columns" select="/Elderel/SCHEMA[@Table=$tab]/*"/>
     <h3><xsl:value-of select="$tab"/></h3>
     <table border="1" class="grid" id="grid_{$tab}">
-      <tr><xsl:for-each select="$all[1]/*"><th><xsl:value-of select="name()"/></th></xsl:for-each></tr>
-      <xsl:for-each select="$all">
-        <tr>
-          <xsl:for-each select="*">
-            <xsl:variable name="cd"><xsl:call-template name="codeof"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="col" select="name()"/></xsl:call-template></xsl:variable>
-            <td>
-              <xsl:choose>
-                <xsl:when test="$edit and $cd='' and substring(name(), string-length(name()) - 2) = '_ID'">
-                  <input type="hidden" name="{$tab}.{name()}" value="{.}"/><xsl:value-of select="."/>
-                </xsl:when>
-                <xsl:when test="$edit"><xsl:call-template name="input"/></xsl:when>
-                <xsl:otherwise><xsl:call-template name="value"/></xsl:otherwise>
-              </xsl:choose>
-            </td>
-          </xsl:for-each>
-        </tr>
+      <tr><xsl:for-each select="$columns"><th><xsl:value-of select="name()"/></th></xsl:for-each><xsl:if test="$edit"><th></th></xsl:if></tr>
+      <xsl:for-each select="/Elderel/*[name()=$tab]">
+        <xsl:call-template name="grid-row"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="edit" select="$edit"/></xsl:call-template>
       </xsl:for-each>
     </table>
-    <xsl:if test="$edit"><button type="button" onclick="addRow('grid_{$tab}')">增加一行</button></xsl:if>
+    <xsl:if test="$edit">
+      <template id="row_{$tab}">
+        <xsl:for-each select="/Elderel/SCHEMA[@Table=$tab]">
+          <xsl:call-template name="grid-row"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="edit" select="$edit"/></xsl:call-template>
+        </xsl:for-each>
+      </template>
+      <button type="button" onclick="addRow('{$tab}')">增加一行</button>
+    </xsl:if>
+  </xsl:template>
+
+  <xsl:template name="grid-row">
+    <xsl:param name="tab"/>
+    <xsl:param name="edit"/>
+    <tr>
+      <xsl:for-each select="*">
+        <xsl:variable name="cd"><xsl:call-template name="codeof"><xsl:with-param name="tab" select="$tab"/><xsl:with-param name="col" select="name()"/></xsl:call-template></xsl:variable>
+        <td>
+          <xsl:choose>
+            <xsl:when test="$edit and $cd='' and substring(name(), string-length(name()) - 2) = '_ID'">
+              <input type="hidden" name="{$tab}.{name()}" value="{.}"/><xsl:value-of select="."/>
+            </xsl:when>
+            <xsl:when test="$edit"><xsl:call-template name="input"><xsl:with-param name="tab" select="$tab"/></xsl:call-template></xsl:when>
+            <xsl:otherwise><xsl:call-template name="value"><xsl:with-param name="tab" select="$tab"/></xsl:call-template></xsl:otherwise>
+          </xsl:choose>
+        </td>
+      </xsl:for-each>
+      <xsl:if test="$edit"><td><button type="button" onclick="removeRow(this)">删除</button></td></xsl:if>
+    </tr>
   </xsl:template>
 </xsl:stylesheet>

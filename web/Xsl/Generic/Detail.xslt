@@ -12,10 +12,10 @@
     <p>
       <xsl:if test="$page/@Modify=1"><a href="WebUpdatePage.aspx?Source={$source}&amp;ID={$page/@ID}">修改</a> </xsl:if>
       <xsl:if test="$page/@Delete=1"><a href="WebDeletePage.aspx?Source={$source}&amp;ID={$page/@ID}" onclick="return confirm('删除？')">删除</a> </xsl:if>
-      <a href="WebListPage.aspx?Source={$source}">返回</a>
+      <xsl:call-template name="back"/>
     </p>
     <xsl:for-each select="$others">
-      <xsl:call-template name="grid"><xsl:with-param name="tab" select="name()"/></xsl:call-template>
+      <xsl:call-template name="grid"><xsl:with-param name="tab" select="@Table"/></xsl:call-template>
     </xsl:for-each>
   </xsl:template>
 </xsl:stylesheet>

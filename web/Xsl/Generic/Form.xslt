@@ -15,9 +15,9 @@
     <form method="post" action="{$action}">
       <xsl:call-template name="fields"/>
       <xsl:for-each select="$others">
-        <xsl:call-template name="grid"><xsl:with-param name="tab" select="name()"/><xsl:with-param name="edit" select="true()"/></xsl:call-template>
+        <xsl:call-template name="grid"><xsl:with-param name="tab" select="@Table"/><xsl:with-param name="edit" select="true()"/></xsl:call-template>
       </xsl:for-each>
-      <p><input type="submit" value="保存"/> <a href="WebListPage.aspx?Source={$source}">返回</a></p>
+      <p><input type="submit" value="保存"/> <xsl:call-template name="back"/></p>
     </form>
   </xsl:template>
 

@@ -2,10 +2,14 @@
 <!-- The generic list: the search items, the rows of the page with their actions, and the paging. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:import href="Common.xslt"/>
-  <xsl:variable name="query" select="concat('WebListPage.aspx?Source=', $source, substring('&amp;Order=', 1, 7 * ($page/@Order!='')), $page/@Order)"/>
+  <!-- The page's address with its order and search values, for the paging links. -->
+  <xsl:variable name="query">
+    <xsl:value-of select="concat('WebListPage.aspx?Source=', $source, substring('&amp;Order=', 1, 7 * ($page/@Order!='')), $page/@Order)"/>
+    <xsl:for-each select="/Elderel/SEARCH"><xsl:value-of select="concat('&amp;', @Field, '_From=', @From, '&amp;', @Field, '_To=', @To)"/></xsl:for-each>
+  </xsl:variable>
 
   <xsl:template name="content">
-    <xsl:if test="$page/@Insert=1"><p><a class="insert" href="WebInsertPage.aspx?Source={$source}">新增</a></p></xsl:if>
+    <xsl:call-template name="insert"/>
     <xsl:if test="/Elderel/SEARCH">
       <form method="get" action="WebListPage.aspx">
         <input type="hidden" name="Source" value="{$source}"/>
@@ -33,6 +37,10 @@
       第<xsl:value-of select="$page/@PageNo"/>/<xsl:value-of select="$page/@PageCount"/>页
       <xsl:if test="$page/@PageNo &lt; $page/@PageCount"> <a href="{$query}&amp;Page={$page/@PageNo + 1}">下一页</a></xsl:if>
     </p>
+  </xsl:template>
+
+  <xsl:template name="insert">
+    <xsl:if test="$page/@Insert=1"><p><a class="insert" href="WebInsertPage.aspx?Source={$source}">新增</a></p></xsl:if>
   </xsl:template>
 
   <xsl:template name="row-actions">

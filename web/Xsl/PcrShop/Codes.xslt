@@ -15,24 +15,35 @@
   <xsl:template name="content">
     <form method="post" action="{$action}">
       <xsl:call-template name="fields"/>
-      <p><input type="submit" value="保存"/> <a href="WebListPage.aspx?Source={$source}">返回</a></p>
+      <p><input type="submit" value="保存"/> <xsl:call-template name="back"/></p>
     </form>
+    <span id="posted" data-areas="{concat($rows[1]/PS_PRV, ',', $rows[1]/PS_CITY, ',', $rows[1]/PS_COUNT, ',', $rows[1]/PS_VILLAGE)}"></span>
     <script><![CDATA[
 var levels = ['PS_PRV', 'PS_CITY', 'PS_COUNT', 'PS_VILLAGE'];
 function area(level) { return document.getElementsByName('SYS_PCR_SHOP.' + levels[level])[0]; }
+function load(level, parent, chosen) {
+  loadXml('WebXmlPage.aspx?Source=SelectChildPCR&ID=' + parent, function (rows) {
+    for (var r = 0; r < rows.length; r++) {
+      var option = document.createElement('option');
+      option.value = rows[r].getElementsByTagName('PCR_ID')[0].textContent;
+      option.textContent = rows[r].getElementsByTagName('PCR_NAME')[0].textContent;
+      area(level).appendChild(option);
+    }
+    area(level).value = chosen;
+  });
+}
 for (var i = 0; i < 3; i++) (function (level) {
   area(level).onchange = function () {
     for (var next = level + 1; next < 4; next++) area(next).innerHTML = '<option value=""></option>';
-    if (this.value) loadXml('WebXmlPage.aspx?Source=SelectChildPCR&ID=' + this.value, function (rows) {
-      for (var r = 0; r < rows.length; r++) {
-        var option = document.createElement('option');
-        option.value = rows[r].getElementsByTagName('PCR_ID')[0].textContent;
-        option.textContent = rows[r].getElementsByTagName('PCR_NAME')[0].textContent;
-        area(level + 1).appendChild(option);
-      }
-    });
+    if (this.value) load(level + 1, this.value, '');
   };
 })(i);
+// A refused form comes back without its lists: the provinces and the children of each posted level are loaded again.
+if (area(0).options.length < 2) {
+  var posted = document.getElementById('posted').getAttribute('data-areas').split(',');
+  load(0, '-1', posted[0]);
+  for (var level = 1; level < 4; level++) if (posted[level - 1]) load(level, posted[level - 1], posted[level]);
+}
 ]]></script>
   </xsl:template>
 </xsl:stylesheet>
