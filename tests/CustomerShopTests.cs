@@ -8,7 +8,7 @@ namespace Elderel.Tests
 
 		private static Reply Post(Site site, string page, string id, string machine, string buyDate, string invoice)
 		{
-			return site.Post(page, T + "CP_PROD_ID", id, T + "CP_CUS_ID", "2", T + "CP_PROD_CODE", "", T + "CP_PROD_BUY_DATE", buyDate,
+			return site.Post(page, T + "CP_PROD_ID", id, T + "CP_CUS_ID", "2", T + "CP_PROD_CODE", "KT", T + "CP_PROD_BUY_DATE", buyDate,
 				T + "CP_PROD_MACHINE_CODE", machine, T + "CP_PROD_BUY_IVOICE", invoice);
 		}
 
@@ -17,6 +17,7 @@ namespace Elderel.Tests
 		{
 			Site site = new Site();
 			string machine = System.DateTime.Now.Ticks.ToString().Substring(8);
+			Assert.Contains("<option value=\"KT\">空调</option>", site.Get("Library/WebInsertPage.aspx?Source=CustProduct").Body);
 			Reply added = Post(site, "Library/WebInsertPage.aspx?Source=CustProduct", "", machine, "2021-06-15", "INV");
 			Assert.Equal("/Library/WebDetailPage.aspx?Source=TestCust&ID=2", added.Location);
 			Assert.Contains("李四", site.Get(added.Location).Body);
@@ -31,6 +32,7 @@ namespace Elderel.Tests
 			Assert.DoesNotContain(machine, site.Get("Library/WebListPage.aspx?Source=CustProduct&CP_PROD_BUY_DATE_From=2021-06-16").Body);
 			Assert.Contains(machine, site.Get("Library/WebListPage.aspx?Source=CustProduct&Order=3").Body);
 
+			Assert.Contains("<option value=\"KT\" selected>空调</option>", site.Get("Library/WebUpdatePage.aspx?Source=CustProduct&ID=" + id).Body);
 			Assert.Equal(302, Post(site, "Library/WebUpdatePage.aspx?Source=CustProduct&ID=" + id, id, machine, "2021-06-16", "INV2").Status);
 			Assert.Equal("INV2", Site.Text("SELECT CP_PROD_BUY_IVOICE FROM TEST_CUSTOMER_PRODUCT WHERE CP_PROD_ID = @p0", id));
 			Assert.Equal("2021-06-16", Site.Text("SELECT substr(CP_PROD_BUY_DATE, 1, 10) FROM TEST_CUSTOMER_PRODUCT WHERE CP_PROD_ID = @p0", id));

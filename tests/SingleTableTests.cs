@@ -25,8 +25,10 @@ namespace Elderel.Tests
 			Assert.Contains(">否<", detail);
 			Assert.Contains("WebDeletePage.aspx?Source=FaultCodeFee&amp;ID=" + code, site.Get("Library/WebListPage.aspx?Source=FaultCodeFee").Body);
 
+			Assert.Contains("<option value=\"" + code + "\">", site.Get("Library/WebInsertPage.aspx?Source=RepairSerivceFee").Body);
 			Assert.Equal(302, site.Get("Library/WebDeletePage.aspx?Source=FaultCodeFee&ID=" + code).Status);
 			Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM SYS_FAULTCODE_FEE WHERE FF_CODE = @p0", code));
+			Assert.DoesNotContain("<option value=\"" + code + "\">", site.Get("Library/WebInsertPage.aspx?Source=RepairSerivceFee").Body);
 		}
 
 		/// <summary>Adds a top-level product category through its insert page and returns its id.</summary>

@@ -1,4 +1,4 @@
--- Seed: code rows, lookups, users and rights, organizations and customers.
+-- Seed: code rows, lookups, users and rights, organizations, customers and product categories.
 INSERT INTO SYS_USER VALUES (1, '管理员'), (2, '访客');
 -- User 1 holds every right the jobs check; user 2 holds none.
 INSERT INTO SYS_USER_RIGHT (UR_USER_ID, UR_FUNCTION_KEY, UR_SUB_KEY)
@@ -46,3 +46,6 @@ INSERT INTO SYS_ORGANIZATION VALUES (1, 'C001', '北京维修中心', '王经理
 INSERT INTO TEST_CUSTOMER (CUT_ID, CUT_NAME, CUT_SEX, CUT_PHONE, CUT_ADDRESS, CUT_CREATE_ID, CUT_CREATE_DATE) VALUES
   (1, '张三', '1', '13800000001', '北京市海淀区', 1, '2024-01-01 00:00:00'),
   (2, '李四', '2', '13800000002', '上海市浦东新区', 1, '2024-01-01 00:00:00');
+INSERT INTO SYS_PRODUCT_CATEGORY (PC_ID, PC_NAME, PC_CODE, PC_LAYER, PC_PARENT_ID, PC_IS_LEAF, CODE_PROD_ID, CODE_NAME) VALUES
+  (1, '空调', 'KT', '001', -1, 1, 'KT', '空调'), (2, '洗衣机', 'XYJ', '002', -1, 1, 'XYJ', '洗衣机');
+INSERT INTO SYS_UNIID VALUES ('SYS_PRODUCT_CATEGORY', 3);

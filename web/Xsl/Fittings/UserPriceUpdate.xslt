@@ -11,4 +11,5 @@
     </table>
     <input type="hidden" name="SYS_FITTINGS.FT_ID" value="{$rows[1]/FT_ID}"/>
   </xsl:template>
+  <xsl:template name="back"><a href="WebDetailPage.aspx?Source=Fittings&amp;ID={$rows[1]/FT_ID}">返回</a></xsl:template>
 </xsl:stylesheet>

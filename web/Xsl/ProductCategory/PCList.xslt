@@ -7,7 +7,7 @@
     <script><![CDATA[
 function node(v) {
   var id = v.PC_ID, html = (v.PC_IS_LEAF == '1' ? '' : '<a href="#" onclick="expand(this, \'SelectChildProduct\', \'' + id + '\', node); return false">+</a> ') + v.PC_NAME +
-    ' <a href="#" onclick="return edit(\'Update\', \'' + id + '\', \'\')">修改</a> <a href="#" onclick="return edit(\'Insert\', \'\', \'' + id + '\')">增加下级</a>' +
+    ' <a href="#" onclick="return edit(\'Update\', \'' + id + '\', \'' + v.PC_PARENT_ID + '\')">修改</a> <a href="#" onclick="return edit(\'Insert\', \'\', \'' + id + '\')">增加下级</a>' +
     ' <a href="#" onclick="return move(\'' + id + '\')">移动</a> <a href="WebDeletePage.aspx?Source=ProductCategory&ID=' + id + '" onclick="return confirm(\'删除？\')">删除</a> 附件:';
   for (var i = 1; i <= 7; i++) html += ' <a href="WebUpdatePage.aspx?Source=PCUploadFile&ID=' + id + '&type=' + i + '">' + i + '</a>(<a href="WebPage.aspx?Source=PCDownPage&ID=' + id + '&type=' + i + '">下载</a>)';
   return html;
@@ -31,7 +31,7 @@ function move(id) {
     <p><a href="#" onclick="return edit('Insert', '', '-1')">新增根类别</a></p>
     <ul id="tree">
       <xsl:for-each select="$rows">
-        <li><script>document.write(node({PC_ID: '<xsl:value-of select="PC_ID"/>', PC_NAME: '<xsl:value-of select="translate(PC_NAME, &quot;'&quot;, '')"/>', PC_IS_LEAF: '<xsl:value-of select="PC_IS_LEAF"/>'}));</script></li>
+        <li><script>document.write(node({PC_ID: '<xsl:value-of select="PC_ID"/>', PC_NAME: '<xsl:value-of select="translate(PC_NAME, &quot;'&quot;, '')"/>', PC_IS_LEAF: '<xsl:value-of select="PC_IS_LEAF"/>', PC_PARENT_ID: '<xsl:value-of select="PC_PARENT_ID"/>'}));</script></li>
       </xsl:for-each>
     </ul>
     <div id="editor"></div>
