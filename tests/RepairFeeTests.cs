@@ -84,6 +84,18 @@ namespace Elderel.Tests
 			Assert.Equal("1", Site.Text("SELECT COUNT(*) FROM " + table + " WHERE " + prefix + "_ID = @p0", id));
 		}
 
+		[Theory]
+		[InlineData("RepairGohomeFee", "EB_REPAIR_FEE_GOHOME", "RG_AREA_LEVEL", "RG_FEE")]
+		[InlineData("RepairSerivceFee", "EB_REPAIR_FEE", "RF_FAULT_CODE", "RF_FEE")]
+		public void FirstOrderSortsById(string source, string table, string secondField, string fee)
+		{
+			Site site = new Site();
+			site.Post("Library/WebInsertPage.aspx?Source=" + source, table + "." + secondField, "3", table + "." + fee, "41.5");
+			site.Post("Library/WebInsertPage.aspx?Source=" + source, table + "." + secondField, "1", table + "." + fee, "42.5");
+			string byId = site.Get("Library/WebListPage.aspx?Source=" + source + "&Order=1").Body;
+			Assert.True(byId.IndexOf(">41.5<") >= 0 && byId.IndexOf(">41.5<") < byId.IndexOf(">42.5<"));
+		}
+
 		[Fact]
 		public void ListSortsByOrderAndPages()
 		{

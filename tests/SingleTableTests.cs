@@ -120,6 +120,8 @@ namespace Elderel.Tests
 			Assert.Equal("/aftersales", SysConfig.SysConfig.Virtual);
 			HttpContext.Current = new HttpContext(new HttpRequest("a.aspx", "http://site.example:8080/app/a.aspx", ""), new HttpResponse(TextWriter.Null));
 			Assert.Equal("http://site.example:8080/", SysConfig.SysConfig.GetURL());
+			HttpContext.Current = new HttpContext(new HttpRequest("a.aspx", "https://site.example:8443/app/a.aspx", ""), new HttpResponse(TextWriter.Null));
+			Assert.Equal("https://site.example:8443/", SysConfig.SysConfig.GetURL());
 		}
 	}
 }

@@ -28,10 +28,10 @@ namespace SysConfig
 			try
 			{
 				Url = System.Web.HttpContext.Current.Request.Url.ToString();
-				if(Url.StartsWith("http://")) Url = Url.Substring(Url.IndexOf("http://") + "http://".Length);
+				if(Url.Contains("://")) Url = Url.Substring(Url.IndexOf("://") + "://".Length);
 				// Keeps host and port only, e.g. "site:8080/app/a.aspx" becomes "site:8080".
 				Url = Url.Substring(0, Url.IndexOf("/"));
-				Url = "http://" + Url + "/";
+				Url = System.Web.HttpContext.Current.Request.Url.Scheme + "://" + Url + "/";
 			}
 			catch(Exception ex)
 			{ throw ex; }

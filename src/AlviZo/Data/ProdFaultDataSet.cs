@@ -41,11 +41,10 @@ namespace Elderel.AlviZo.Data
             this.Constraints.Add(new NotEmptyConstraint("SYS_PROD_FAULT_REASON", "PFR_FIX", "维修方法"));
             this.Constraints.Add(new NotEmptyConstraint("SYS_FAULT_PROD_DETAIL", "FPD_PC_ID", "产品编码"));
 
-            // Both calls register the same PFR_CREATE_ID lookup, so the creator field is
-            // registered twice.
+            // The creator and the updater are both shown through the user lookup.
             this.MidSearchFields.Add("SYS_FAULT_PROD_DETAIL", "FPD_PC_ID", "产品", "CPCODE");
             this.MidSearchFields.Add("SYS_PROD_FAULT_REASON", "PFR_CREATE_ID", "", "UR");
-            this.MidSearchFields.Add("SYS_PROD_FAULT_REASON", "PFR_CREATE_ID", "", "UR");
+            this.MidSearchFields.Add("SYS_PROD_FAULT_REASON", "PFR_UPDATE_ID", "", "UR");
             // Caching is off so each fault page reads current data.
             this.SupportCache = false;
         }

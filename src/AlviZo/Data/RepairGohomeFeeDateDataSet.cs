@@ -25,7 +25,7 @@ namespace Elderel.AlviZo.Data
 		/// <summary>
 		/// Entry 0 is the default sort, used for index 0 and any out-of-range index.
 		/// </summary>
-		private string[] fFieldNames = new string[] { "RG_ID", "RG_AREA_LEVEL", "RG_MILE_LEVEL"                                                        
+		private string[] fFieldNames = new string[] { "RG_ID", "RG_ID", "RG_AREA_LEVEL", "RG_MILE_LEVEL"                                                        
 														, "RG_FEE"
 														, "RG_ID" };
 		

@@ -25,7 +25,7 @@ namespace Elderel.AlviZo.Data
 		/// <summary>
 		/// Entry 0 is the default sort, used for index 0 and any out-of-range index.
 		/// </summary>
-		private string[] fFieldNames = new string[] { "RF_ID", "RF_FAULT_CODE", "RF_AREA_LEVEL"
+		private string[] fFieldNames = new string[] { "RF_ID", "RF_ID", "RF_FAULT_CODE", "RF_AREA_LEVEL"
 														, "RF_VOLUME"
 														, "RF_FEE"
 														, "RF_ID" };

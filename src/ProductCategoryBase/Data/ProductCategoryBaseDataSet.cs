@@ -183,7 +183,7 @@ namespace Elderel.ProductCategoryBase.Data
             this.ParentCodeTable();
             string xml = DataSetUtil.DataTablesToXml(this.Tables);
             xml = string.Format("<?xml version='1.0' encoding='UTF-8'?><Elderel>{0}</Elderel>", xml);
-            return XmlTransform.Transform(xml, path + this.PostDataSet.Tables["OtherInfo"].Rows[0]["XslFile"]);
+            return XmlTransform.Transform(xml, XslFileIn(path, this.PostDataSet.Tables["OtherInfo"].Rows[0]["XslFile"].ToString()));
         }
 
         public virtual string GetMoveData(string path)
@@ -199,7 +199,16 @@ namespace Elderel.ProductCategoryBase.Data
                 xslFile = this.PostDataSet.Tables["OtherInfo"].Rows[0]["XslFile"].ToString();
             // The move page falls back to PCMove.xslt when the posted form names no stylesheet.
             if (xslFile == "") xslFile = "ProductCategory/PCMove.xslt";
-            return XmlTransform.Transform(xml, path + xslFile);
+            return XmlTransform.Transform(xml, XslFileIn(path, xslFile));
+        }
+
+        // The posted stylesheet is taken only from inside the views' folder.
+        private static string XslFileIn(string path, string xslFile)
+        {
+            string file = System.IO.Path.GetFullPath(path + xslFile);
+            if (!file.StartsWith(System.IO.Path.GetFullPath(path), StringComparison.Ordinal))
+                throw new ErrorPageException("不能打开该页面", "样式文件不在样式目录中");
+            return file;
         }
         #region 数据集抽象成员的实现
 
