@@ -98,9 +98,7 @@ namespace  Elderel.AlviZo.Data
 			{
 				// Only direct children are counted; a region with any child cannot be deleted.
 				string cmdStr = string.Format("SELECT COUNT(*) AS COUNTS FROM SYS_PCR WHERE (PCR_PARENT = '{0}')",key.ToString().Replace("'", "''"));
-				int counts = 0;
-
-				counts = int.Parse(DataSetUtil.ExecuteScalar(cmdStr, base.DbConnection).ToString());
+				int counts = int.Parse(DataSetUtil.ExecuteScalar(cmdStr, base.DbConnection).ToString());
 
 				if(counts >0)
 					throw new DeleteErrorException();

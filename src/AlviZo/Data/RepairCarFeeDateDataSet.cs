@@ -32,7 +32,7 @@ namespace Elderel.AlviZo.Data
 		
 		public RepairCarFeeDateDataSet() : base()
 		{
-			this.DisablePage = ((DisableFunction) (DisableFunction.DELETE));
+			this.DisablePage = DisableFunction.DELETE;
 			this.TableName = "EB_REPAIR_FEE_CAR";
 			this.KeyFields = CHAR_ORDER_FIELD_NAME; 
 			this.Fields = "*";

@@ -31,7 +31,7 @@ namespace Elderel.AlviZo.Data
 		
 		public RepairGohomeFeeDateDataSet() : base()
 		{
-			this.DisablePage = ((DisableFunction) (DisableFunction.DELETE));
+			this.DisablePage = DisableFunction.DELETE;
 			this.TableName = "EB_REPAIR_FEE_GOHOME";
 			this.KeyFields = CHAR_ORDER_FIELD_NAME; 
 			this.Fields = "*";

@@ -32,7 +32,7 @@ namespace Elderel.AlviZo.Data
 		
 		public RepairSerivceFeeDateDataSet() : base()
 		{
-			this.DisablePage = ((DisableFunction) (DisableFunction.DELETE));
+			this.DisablePage = DisableFunction.DELETE;
 			this.TableName = "EB_REPAIR_FEE";
 			this.KeyFields = CHAR_ORDER_FIELD_NAME; 
 			this.Fields = "*";

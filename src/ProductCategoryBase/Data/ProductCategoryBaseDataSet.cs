@@ -77,8 +77,7 @@ namespace Elderel.ProductCategoryBase.Data
                 this.TableInfo.SetKeyValueAndFill(this.DbConnection, key.ToString(), this);
                 //判断是否进行操作 子产品结构 还有存在
                 string strSqlCountContacter = string.Format("SELECT COUNT(*) AS COUNTS FROM SYS_PRODUCT_CATEGORY WHERE (PC_PARENT_ID = '{0}')", key.ToString().Replace("'", "''"));
-                int intCounts = 0;
-                intCounts = int.Parse(DataSetUtil.ExecuteScalar(strSqlCountContacter, this.DbConnection).ToString());
+                int intCounts = int.Parse(DataSetUtil.ExecuteScalar(strSqlCountContacter, this.DbConnection).ToString());
                 // A category that still has children cannot be deleted; the user must remove the
                 // child categories first.
                 if (intCounts > 0)

@@ -20,7 +20,7 @@ namespace Elderel.ProductCategoryBase.Data
 		/// </summary>
 		public override void SetData(string condition)
 		{
-			if ((condition == "-1")) return;
+			if (condition == "-1") return;
 			long parentID;
 			// Only a numeric parent ID reaches the SQL text below. Anything else, including null
 			// or empty, leaves the list empty.

@@ -26,8 +26,7 @@ namespace Elderel.ProductCategoryBase.Web
 		/// </summary>
 		protected override void ProcessPostPage()
 		{	
-			string resultString ="";	
-			resultString = ((ProductCategoryBaseDataSet)this.Source).GetEditData(SessionGbl.XslPath.ToString());
+			string resultString = ((ProductCategoryBaseDataSet)this.Source).GetEditData(SessionGbl.XslPath);
 			Response.Write(resultString);
 			Response.End();
 		}

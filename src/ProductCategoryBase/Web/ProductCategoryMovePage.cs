@@ -26,7 +26,7 @@ namespace Elderel.ProductCategoryBase.Web
 		{
 			if(this.PostDataSet.Tables["OtherInfo"]!=null && this.PostDataSet.Tables["OtherInfo"].Rows[0]["XslFile"]!=null)
 			{
-				string resultString=((ProductCategoryBaseDataSet)this.Source).GetMoveData(SessionGbl.XslPath.ToString());
+				string resultString=((ProductCategoryBaseDataSet)this.Source).GetMoveData(SessionGbl.XslPath);
 				Response.Write(resultString);
 				Response.End();
 			}
@@ -34,9 +34,9 @@ namespace Elderel.ProductCategoryBase.Web
 			{
 				// Commits and redirects only when Move reports success. On false, nothing is
 				// committed and no redirect is issued.
-				if(((ProductCategoryBaseDataSet)this.Source).Move() == true)
+				if(((ProductCategoryBaseDataSet)this.Source).Move())
 				{
-					((UpdateDataSet)this.Generator).CommitData();
+					this.Generator.CommitData();
 					this.RedirectRetURL();
 				}
 			}
