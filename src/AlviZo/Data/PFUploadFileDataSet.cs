@@ -14,7 +14,7 @@ namespace Elderel.AlviZo.Data
     {
         public const string CLASS_ALIAS_NAME = "PFUploadFile";
         private string fFileID = string.Empty;
-        private string pcID = string.Empty;
+        private string faultID = string.Empty;
         private string[] fFieldNames = new string[] { "PFR_ID" };
         private string[] IeXslFiles = new string[] { "", "", "ProdFault/PFUploadFile.xslt", "", "", "" };
 
@@ -78,12 +78,12 @@ namespace Elderel.AlviZo.Data
             // The attachment number is checked the same way before it becomes part of column
             // names.
             if (fFileID != null && !Regex.IsMatch(fFileID, "^[0-9]*$")) fFileID = string.Empty;
-            pcID = form["PFR_ID"];
+            faultID = form["PFR_ID"];
 
             SQLTableInfo fileInfo = new SQLTableInfo(
                 string.Format("PFR_ID,PFR_FILE_NAME{0},PFR_FILE_CONTENT{0},PFR_FILE_CONTENT_TYPE{0}, PFR_FILE_SIZE{0}", fFileID),
                 "PFR_ID", "SYS_PROD_FAULT_REASON", this);
-            fileInfo.FillData(this, this.DbConnection, string.Format(" where PFR_ID = '{0}'", (pcID ?? string.Empty).Replace("'", "''")));
+            fileInfo.FillData(this, this.DbConnection, string.Format(" where PFR_ID = '{0}'", (faultID ?? string.Empty).Replace("'", "''")));
 
             // An unknown fault id loads no row and stops with an error.
             if (this.Tables[this.TableName].Rows.Count == 0)
@@ -107,7 +107,7 @@ namespace Elderel.AlviZo.Data
             this.TableInfoCollection.Clear();
             this.TableInfoCollection.Add(fileInfo);
             this.CommitData();
-            return pcID;
+            return faultID;
         }
     }
 }

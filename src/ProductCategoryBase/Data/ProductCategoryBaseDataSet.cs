@@ -76,8 +76,8 @@ namespace Elderel.ProductCategoryBase.Data
                 // act on once the check passes.
                 this.TableInfo.SetKeyValueAndFill(this.DbConnection, key.ToString(), this);
                 //判断是否进行操作 子产品结构 还有存在
-                string strSqlCountContacter = string.Format("SELECT COUNT(*) AS COUNTS FROM SYS_PRODUCT_CATEGORY WHERE (PC_PARENT_ID = '{0}')", key.ToString().Replace("'", "''"));
-                int intCounts = int.Parse(DataSetUtil.ExecuteScalar(strSqlCountContacter, this.DbConnection).ToString());
+                string strSqlCountChildren = string.Format("SELECT COUNT(*) AS COUNTS FROM SYS_PRODUCT_CATEGORY WHERE (PC_PARENT_ID = '{0}')", key.ToString().Replace("'", "''"));
+                int intCounts = int.Parse(DataSetUtil.ExecuteScalar(strSqlCountChildren, this.DbConnection).ToString());
                 // A category that still has children cannot be deleted; the user must remove the
                 // child categories first.
                 if (intCounts > 0)
@@ -162,7 +162,7 @@ namespace Elderel.ProductCategoryBase.Data
                 MoveTree(strCategoryId, strDestId);
                 return true;
             }
-            else throw new DeleteNoParentIdErrorException(); 
+            else throw new MoveNoParentIdErrorException(); 
         }
 
         public virtual string GetEditData(string path)
@@ -235,9 +235,9 @@ namespace Elderel.ProductCategoryBase.Data
             }
         }
 
-        class DeleteNoParentIdErrorException : ErrorPageException
+        class MoveNoParentIdErrorException : ErrorPageException
         {
-            public DeleteNoParentIdErrorException()
+            public MoveNoParentIdErrorException()
             {
                 ErrorBody = "上级产品类别不存在";
                 ErrorTitle = PageTitle = "不能移动该产品";

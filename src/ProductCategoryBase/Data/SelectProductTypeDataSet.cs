@@ -26,8 +26,8 @@ namespace Elderel.ProductCategoryBase.Data
 			// or empty, leaves the list empty.
 			if (!long.TryParse(condition, out parentID)) return;
 			SQLTableInfo tableInfo =new SQLTableInfo();
-			string code = string.Format("SELECT PC_ID AS CODE_VALUE ,PC_NAME AS CODE_NAME  FROM SYS_PRODUCT_CATEGORY WHERE PC_PARENT_ID = {0}",parentID);
-			tableInfo.ChangeSql(code,"TYPE",this.DbConnection,this);
+			string sql = string.Format("SELECT PC_ID AS CODE_VALUE ,PC_NAME AS CODE_NAME  FROM SYS_PRODUCT_CATEGORY WHERE PC_PARENT_ID = {0}",parentID);
+			tableInfo.ChangeSql(sql,"TYPE",this.DbConnection,this);
 		}
 
 	}
