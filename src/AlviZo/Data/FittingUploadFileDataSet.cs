@@ -34,7 +34,6 @@ namespace Elderel.AlviZo.Data
 		}
 		
 		public const string CLASS_ALIAS_NAME = "FittingUploadFile";
-		private string fFileID		= string.Empty;
 		private string ftID			= string.Empty;
 		
 		private string[] fFieldNames	= new string[]{"FT_ID"};

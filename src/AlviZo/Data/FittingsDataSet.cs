@@ -18,7 +18,6 @@ namespace Elderel.AlviZo.Data
 		private const string CHAR_ORDER_FIELD_NAME = @"FT_ID";
 		private SQLTableInfo commonInfo;
 		private SQLTableInfo replaceInfo;
-        private string fStrCusID = string.Empty;
         private string[] IeXslFiles = new string[] { "", "Fittings/FittingsInsert.xslt", "Fittings/FittingsUpdate.xslt", "", "Fittings/FittingsDetail.xslt", "Fittings/FittingsList.xslt" };
 		private string[] fFieldNames = new string[] {
 			"FT_ID", 

@@ -13,8 +13,6 @@ namespace Elderel.DorleTro.Data
 
 		private const string CHAR_ORDER_FIELD_NAME = "ST_NAME";
 
-		private string fStrCusID = string.Empty;
-
 		private string[] IeXslFiles = new string[] {"",
 													   "ShopServiceTmpl/ShopServiceTmplInsert.xslt",
 													   "ShopServiceTmpl/ShopServiceTmplUpdate.xslt",
